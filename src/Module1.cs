@@ -303,47 +303,47 @@ internal partial class Module1
 
     internal static unsafe void DestroyLogicError(std.logic_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyDomainError(std.domain_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyInvalidArgument(std.invalid_argument* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyLengthError(std.length_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyOutOfRange(std.out_of_range* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyRuntimeError(std.runtime_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyOverflowError(std.overflow_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyUnderflowError(std.underflow_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyRangeError(std.range_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     /// <summary>
@@ -703,12 +703,12 @@ internal partial class Module1
 
     internal static unsafe void DestroySystemError(std.system_error* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     internal static unsafe void DestroyIosFailure(std.ios_base.failure* self)
     {
-        epg((std.exception*)self);
+        ClearExceptionMessage((std.exception*)self);
     }
 
     /// <summary>
