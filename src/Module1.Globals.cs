@@ -98,10 +98,7 @@ internal partial class Module1
             {
                 uint size = CStringLength(text) + 1u;
                 void* buffer = malloc(size);
-                if (buffer != null)
-                {
-                    CopyMemoryBytes((sbyte*)buffer, text, size);
-                }
+                strcpy_s((sbyte*)buffer, size, text);
                 *(int*)self = (int)buffer;
             }
         }
