@@ -36,12 +36,12 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void* malloc(uint size)
     {
-        uint rounded = (size + 7u) & ~7u;
+        nint rounded = ((nint)size + 7) & ~(nint)7;
         lock (ArenaLock)
         {
             for (int i = 0; i < FreeBlocks.Count; i++)
             {
-                if (*(uint*)(FreeBlocks[i] - 8) >= rounded)
+                if ((nint)(*(uint*)(FreeBlocks[i] - 8)) >= rounded)
                 {
                     nint block = FreeBlocks[i];
                     FreeBlocks.RemoveAt(i);
@@ -58,13 +58,13 @@ internal partial class Module1
                     arenaEnd = ArenaHint + ArenaSize;
                 }
             }
-            if (arenaEnd - arenaTop < (nint)rounded + 8)
+            if (arenaEnd - arenaTop < rounded + 8)
             {
                 return null;
             }
-            *(uint*)arenaTop = rounded;
-            arenaTop += (nint)rounded + 8;
-            return (void*)(arenaTop - (nint)rounded);
+            *(uint*)arenaTop = (uint)rounded;
+            arenaTop += rounded + 8;
+            return (void*)(arenaTop - rounded);
         }
     }
 
