@@ -15,7 +15,7 @@ internal partial class Module1
     /// <summary>
     /// The invalid stream offset that the default buffers report from every seek.
     /// </summary>
-    internal static long cou = -1L;
+    internal static long _BADOFF = -1L;
 
     /// <summary>
     /// Runs the module's initialisers in the order the module's start ran them.
@@ -38,7 +38,7 @@ internal partial class Module1
     /// <summary>
     /// Self takes on other's container, the word at offset 0.
     /// </summary>
-    internal static unsafe void eqm(std._Iterator_base12* self, std._Iterator_base12* other)
+    internal static unsafe void AssignIteratorBase(std._Iterator_base12* self, std._Iterator_base12* other)
     {
         *(int*)self = *(int*)other;
     }
@@ -47,7 +47,7 @@ internal partial class Module1
     /// Returns the string to its inline buffer. When built and the capacity at 20 is 16 or more, the
     /// first newSize chars move from the heap buffer into the inline area and the buffer is released.
     /// </summary>
-    internal static unsafe void fac(NativeHandle* self, bool built, uint newSize)
+    internal static unsafe void TidyString(NativeHandle* self, bool built, uint newSize)
     {
         if (built && 16u <= (uint)(*(int*)((nint)self + 20)))
         {
@@ -64,7 +64,7 @@ internal partial class Module1
     /// Assigns count chars. Text inside the string itself is moved to its start; otherwise a
     /// capacity below count is replaced by a heap buffer of (count | 15) + 1 bytes.
     /// </summary>
-    internal static unsafe NativeHandle* faa(NativeHandle* self, sbyte* text, uint count)
+    internal static unsafe NativeHandle* AssignString(NativeHandle* self, sbyte* text, uint count)
     {
         uint capacity = (uint)(*(int*)((nint)self + 20));
         if (!IsInside(self, text) && capacity < count)
@@ -89,7 +89,7 @@ internal partial class Module1
     /// A text other than the held buffer replaces it with a malloc'd copy, terminator included. A
     /// null text leaves the inline empty text.
     /// </summary>
-    internal static unsafe void ewq(StatusCode* self, sbyte* text)
+    internal static unsafe void AssignText(StatusCode* self, sbyte* text)
     {
         if ((nint)(*(int*)self) != (nint)text)
         {

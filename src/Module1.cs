@@ -270,7 +270,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both words are zeroed first so eqm starts from a detached iterator before taking on other's
+    /// Both words are zeroed first so AssignIteratorBase starts from a detached iterator before taking on other's
     /// state.
     /// </summary>
     [SpecialName]
@@ -278,7 +278,7 @@ internal partial class Module1
     {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
-        eqm(self, other);
+        AssignIteratorBase(self, other);
         return self;
     }
 
@@ -418,7 +418,7 @@ internal partial class Module1
 
     /// <summary>
     /// The sign at offset 16 selects how the table at offset 12 is released: positive uses free,
-    /// negative uses iht, and zero releases nothing. The buffer at offset 20 is freed in every
+    /// negative uses DeleteArray, and zero releases nothing. The buffer at offset 20 is freed in every
     /// case.
     /// </summary>
     internal static unsafe void DestroyCtypeVec(std.dr* self)
@@ -430,7 +430,7 @@ internal partial class Module1
         }
         else if (deleteMode < 0)
         {
-            iht((void*)*(int*)((nint)self + 12));
+            DeleteArray((void*)*(int*)((nint)self + 12));
         }
         free((void*)*(int*)((nint)self + 20));
     }
@@ -712,14 +712,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Size and capacity are zeroed before fac so it starts from an empty inline string. The length
-    /// passed to faa excludes the terminator.
+    /// Size and capacity are zeroed before TidyString so it starts from an empty inline string. The length
+    /// passed to AssignString excludes the terminator.
     /// </summary>
     internal static unsafe NativeHandle* AssignCString(NativeHandle* self, sbyte* text)
     {
         *(int*)((nint)self + 16) = 0;
         *(int*)((nint)self + 20) = 0;
-        fac(self, false, 0u);
+        TidyString(self, false, 0u);
         sbyte* end;
         uint length;
         if (*text == 0)
@@ -736,24 +736,24 @@ internal partial class Module1
             while (*end != 0);
             length = (uint)(int)((nint)end - (nint)text);
         }
-        faa(self, text, length);
+        AssignString(self, text, length);
         return self;
     }
 
     internal static unsafe void TidyString(NativeHandle* self)
     {
-        fac(self, true, 0u);
+        TidyString(self, true, 0u);
     }
 
     /// <summary>
-    /// Offset 0 starts null so GetBufferPointer falls back to the inline area until ewq stores a
+    /// Offset 0 starts null so GetBufferPointer falls back to the inline area until AssignText stores a
     /// heap buffer.
     /// </summary>
     internal static unsafe StatusCode* ConstructFromCString(StatusCode* self, sbyte* text)
     {
         *(int*)self = 0;
         *(sbyte*)((nint)self + 4) = 0;
-        ewq(self, text);
+        AssignText(self, text);
         return self;
     }
 
@@ -867,12 +867,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The arguments are ignored. Every seek yields the same position, built from cou with the
+    /// The arguments are ignored. Every seek yields the same position, built from _BADOFF with the
     /// other fields zeroed, as in InitPosition.
     /// </summary>
     internal static unsafe std.en* SeekOffset(StateMask* self, std.en* position, long offset, int direction, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -880,7 +880,7 @@ internal partial class Module1
 
     internal static unsafe std.en* SeekPosition(StateMask* self, std.en* position, std.en target, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -937,7 +937,7 @@ internal partial class Module1
 
     internal static unsafe std.en* SeekOffset(std.ej* self, std.en* position, long offset, int direction, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -945,7 +945,7 @@ internal partial class Module1
 
     internal static unsafe std.en* SeekPosition(std.ej* self, std.en* position, std.en target, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -999,7 +999,7 @@ internal partial class Module1
 
     internal static unsafe std.en* SeekOffset(std.em* self, std.en* position, long offset, int direction, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -1007,7 +1007,7 @@ internal partial class Module1
 
     internal static unsafe std.en* SeekPosition(std.em* self, std.en* position, std.en target, int mode)
     {
-        *(long*)position = cou;
+        *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
         *(int*)((nint)position + 16) = 0;
         return position;
@@ -1028,12 +1028,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Bit 0 of flags frees the object's memory after esl has run. Without it only esl runs. The
+    /// Bit 0 of flags frees the object's memory after Destroy has run. Without it only Destroy runs. The
     /// original pointer is returned either way.
     /// </summary>
     internal static unsafe void* DestroyLocale(std.locale* self, uint flags)
     {
-        esl(self);
+        Destroy(self);
         if ((flags & 1u) != 0u)
         {
             @delete((void*)self);
@@ -1059,7 +1059,7 @@ internal partial class Module1
             while (*end != 0);
             length = (uint)(int)((nint)end - (nint)text);
         }
-        return faa(self, text, length);
+        return AssignString(self, text, length);
     }
 
     /// <summary>
@@ -1183,7 +1183,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A zero count returns null without allocating. On allocation failure irm is called and null
+    /// A zero count returns null without allocating. On allocation failure ThrowBadAlloc is called and null
     /// is returned.
     /// </summary>
     internal static unsafe sbyte* Allocate(std.eq* allocator, uint count)
@@ -1194,7 +1194,7 @@ internal partial class Module1
             memory = @new(count);
             if (memory == null)
             {
-                irm();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1214,7 +1214,7 @@ internal partial class Module1
             memory = @new(count);
             if (memory == null)
             {
-                irm();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1270,7 +1270,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same rule as the allocator overloads: zero gives null, and failure calls irm. The hint is
+    /// Same rule as the allocator overloads: zero gives null, and failure calls ThrowBadAlloc. The hint is
     /// ignored.
     /// </summary>
     internal static unsafe sbyte* Allocate(uint count, sbyte* hint)
@@ -1281,7 +1281,7 @@ internal partial class Module1
             memory = @new(count);
             if (memory == null)
             {
-                irm();
+                ThrowBadAlloc();
                 return null;
             }
         }

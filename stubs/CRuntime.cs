@@ -89,12 +89,12 @@ internal partial class Module1
         free(pointer);
     }
 
-    internal static unsafe void iht(void* pointer)
+    internal static unsafe void DeleteArray(void* pointer)
     {
         free(pointer);
     }
 
-    internal static void irm()
+    internal static void ThrowBadAlloc()
     {
         throw new OutOfMemoryException();
     }
@@ -209,7 +209,7 @@ internal partial class Module1
         *(long*)destination = *(long*)source;
     }
 
-    internal static unsafe void esl(std.locale* self)
+    internal static unsafe void Destroy(std.locale* self)
     {
         *(int*)self = 0;
     }
