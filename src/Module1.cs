@@ -421,7 +421,7 @@ internal partial class Module1
     /// negative uses DeleteArray, and zero releases nothing. The buffer at offset 20 is freed in every
     /// case.
     /// </summary>
-    internal static unsafe void DestroyCtypeVec(std.dr* self)
+    internal static unsafe void DestroyCtypeVec(std.ctype<sbyte>* self)
     {
         int deleteMode = *(int*)((nint)self + 16);
         if (0 < deleteMode)
@@ -435,7 +435,7 @@ internal partial class Module1
         free((void*)*(int*)((nint)self + 20));
     }
 
-    internal static unsafe sbyte ToLowerByte(std.dr* self, sbyte ch)
+    internal static unsafe sbyte ToLowerByte(std.ctype<sbyte>* self, sbyte ch)
     {
         return (sbyte)_Tolower((byte)ch, (_Ctypevec*)((nint)self + 8));
     }
@@ -444,7 +444,7 @@ internal partial class Module1
     /// Converts in place through the table at offset 8 and returns last. An empty range is left
     /// untouched.
     /// </summary>
-    internal static unsafe sbyte* ToLowerBytes(std.dr* self, sbyte* first, sbyte* last)
+    internal static unsafe sbyte* ToLowerBytes(std.ctype<sbyte>* self, sbyte* first, sbyte* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -459,12 +459,12 @@ internal partial class Module1
         return first;
     }
 
-    internal static unsafe sbyte ToUpperByte(std.dr* self, sbyte ch)
+    internal static unsafe sbyte ToUpperByte(std.ctype<sbyte>* self, sbyte ch)
     {
         return (sbyte)_Toupper((byte)ch, (_Ctypevec*)((nint)self + 8));
     }
 
-    internal static unsafe sbyte* ToUpperBytes(std.dr* self, sbyte* first, sbyte* last)
+    internal static unsafe sbyte* ToUpperBytes(std.ctype<sbyte>* self, sbyte* first, sbyte* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -479,12 +479,12 @@ internal partial class Module1
         return first;
     }
 
-    internal static unsafe sbyte IdentityByte(std.dr* self, sbyte value)
+    internal static unsafe sbyte IdentityByte(std.ctype<sbyte>* self, sbyte value)
     {
         return value;
     }
 
-    internal static unsafe sbyte IdentityByteSecond(std.dr* self, sbyte ch, sbyte fallback)
+    internal static unsafe sbyte IdentityByteSecond(std.ctype<sbyte>* self, sbyte ch, sbyte fallback)
     {
         return ch;
     }
@@ -493,7 +493,7 @@ internal partial class Module1
     /// True when any bit in mask is set in the char's class bits from the table at offset 8.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsWideCharType(std.ds* self, short mask, [MarshalAs(UnmanagedType.U2)] char ch)
+    internal static unsafe bool IsWideCharType(std.ctype<char>* self, short mask, [MarshalAs(UnmanagedType.U2)] char ch)
     {
         int result;
         if ((short)(_Getwctype(ch, (_Ctypevec*)((nint)self + 8)) & mask) == 0)
@@ -507,13 +507,13 @@ internal partial class Module1
         return result != 0;
     }
 
-    internal static unsafe char* GetWideCharTypes(std.ds* self, char* first, char* last, short* destination)
+    internal static unsafe char* GetWideCharTypes(std.ctype<char>* self, char* first, char* last, short* destination)
     {
         return _Getwctypes(first, last, destination, (_Ctypevec*)((nint)self + 8));
     }
 
     [return: MarshalAs(UnmanagedType.U2)]
-    internal static unsafe char ToLowerWideChar(std.ds* self, [MarshalAs(UnmanagedType.U2)] char ch)
+    internal static unsafe char ToLowerWideChar(std.ctype<char>* self, [MarshalAs(UnmanagedType.U2)] char ch)
     {
         return _Towlower(ch, (_Ctypevec*)((nint)self + 8));
     }
@@ -522,7 +522,7 @@ internal partial class Module1
     /// Steps two bytes per char, so last must lie an even number of bytes after first, or the loop
     /// never stops.
     /// </summary>
-    internal static unsafe char* ToLowerWideChars(std.ds* self, char* first, char* last)
+    internal static unsafe char* ToLowerWideChars(std.ctype<char>* self, char* first, char* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -538,12 +538,12 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U2)]
-    internal static unsafe char ToUpperWideChar(std.ds* self, [MarshalAs(UnmanagedType.U2)] char ch)
+    internal static unsafe char ToUpperWideChar(std.ctype<char>* self, [MarshalAs(UnmanagedType.U2)] char ch)
     {
         return _Towupper(ch, (_Ctypevec*)((nint)self + 8));
     }
 
-    internal static unsafe char* ToUpperWideChars(std.ds* self, char* first, char* last)
+    internal static unsafe char* ToUpperWideChars(std.ctype<char>* self, char* first, char* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -559,7 +559,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsWideCharType(std.dt* self, short mask, ushort ch)
+    internal static unsafe bool IsWideCharType(std.ctype<ushort>* self, short mask, ushort ch)
     {
         int result;
         if ((short)(_Getwctype((char)ch, (_Ctypevec*)((nint)self + 8)) & mask) == 0)
@@ -573,17 +573,17 @@ internal partial class Module1
         return result != 0;
     }
 
-    internal static unsafe ushort* GetWideCharTypes(std.dt* self, ushort* first, ushort* last, short* destination)
+    internal static unsafe ushort* GetWideCharTypes(std.ctype<ushort>* self, ushort* first, ushort* last, short* destination)
     {
         return (ushort*)_Getwctypes((char*)first, (char*)last, destination, (_Ctypevec*)((nint)self + 8));
     }
 
-    internal static unsafe ushort ToLowerWideChar(std.dt* self, ushort ch)
+    internal static unsafe ushort ToLowerWideChar(std.ctype<ushort>* self, ushort ch)
     {
         return _Towlower((char)ch, (_Ctypevec*)((nint)self + 8));
     }
 
-    internal static unsafe ushort* ToLowerWideChars(std.dt* self, ushort* first, ushort* last)
+    internal static unsafe ushort* ToLowerWideChars(std.ctype<ushort>* self, ushort* first, ushort* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -598,12 +598,12 @@ internal partial class Module1
         return first;
     }
 
-    internal static unsafe ushort ToUpperWideChar(std.dt* self, ushort ch)
+    internal static unsafe ushort ToUpperWideChar(std.ctype<ushort>* self, ushort ch)
     {
         return _Towupper((char)ch, (_Ctypevec*)((nint)self + 8));
     }
 
-    internal static unsafe ushort* ToUpperWideChars(std.dt* self, ushort* first, ushort* last)
+    internal static unsafe ushort* ToUpperWideChars(std.ctype<ushort>* self, ushort* first, ushort* last)
     {
         if ((nint)first != (nint)last)
         {
@@ -870,7 +870,7 @@ internal partial class Module1
     /// The arguments are ignored. Every seek yields the same position, built from _BADOFF with the
     /// other fields zeroed, as in InitPosition.
     /// </summary>
-    internal static unsafe std.en* SeekOffset(StateMask* self, std.en* position, long offset, int direction, int mode)
+    internal static unsafe std.fpos* SeekOffset(StateMask* self, std.fpos* position, long offset, int direction, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -878,7 +878,7 @@ internal partial class Module1
         return position;
     }
 
-    internal static unsafe std.en* SeekPosition(StateMask* self, std.en* position, std.en target, int mode)
+    internal static unsafe std.fpos* SeekPosition(StateMask* self, std.fpos* position, std.fpos target, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -904,38 +904,38 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void Destroy(std.ej* self)
+    internal static unsafe void Destroy(std.basic_streambuf<char>* self)
     {
     }
 
-    internal static unsafe void DestroyAlt(std.ej* self)
+    internal static unsafe void DestroyAlt(std.basic_streambuf<char>* self)
     {
     }
 
     /// <summary>
     /// The wide buffers report failure with 0xFFFF instead of -1.
     /// </summary>
-    internal static unsafe ushort Overflow(std.ej* self, ushort value)
+    internal static unsafe ushort Overflow(std.basic_streambuf<char>* self, ushort value)
     {
         return 65535;
     }
 
-    internal static unsafe ushort PushBackFail(std.ej* self, ushort value)
+    internal static unsafe ushort PushBackFail(std.basic_streambuf<char>* self, ushort value)
     {
         return 65535;
     }
 
-    internal static unsafe long CountAvailable(std.ej* self)
+    internal static unsafe long CountAvailable(std.basic_streambuf<char>* self)
     {
         return 0L;
     }
 
-    internal static unsafe ushort Underflow(std.ej* self)
+    internal static unsafe ushort Underflow(std.basic_streambuf<char>* self)
     {
         return 65535;
     }
 
-    internal static unsafe std.en* SeekOffset(std.ej* self, std.en* position, long offset, int direction, int mode)
+    internal static unsafe std.fpos* SeekOffset(std.basic_streambuf<char>* self, std.fpos* position, long offset, int direction, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -943,7 +943,7 @@ internal partial class Module1
         return position;
     }
 
-    internal static unsafe std.en* SeekPosition(std.ej* self, std.en* position, std.en target, int mode)
+    internal static unsafe std.fpos* SeekPosition(std.basic_streambuf<char>* self, std.fpos* position, std.fpos target, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -951,17 +951,17 @@ internal partial class Module1
         return position;
     }
 
-    internal static unsafe std.ej* SetBuffer(std.ej* self, char* buffer, long count)
+    internal static unsafe std.basic_streambuf<char>* SetBuffer(std.basic_streambuf<char>* self, char* buffer, long count)
     {
         return self;
     }
 
-    internal static unsafe int Sync(std.ej* self)
+    internal static unsafe int Sync(std.basic_streambuf<char>* self)
     {
         return 0;
     }
 
-    internal static unsafe void Imbue(std.ej* self, std.locale* locale)
+    internal static unsafe void Imbue(std.basic_streambuf<char>* self, std.locale* locale)
     {
     }
 
@@ -969,35 +969,35 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void Destroy(std.em* self)
+    internal static unsafe void Destroy(std.basic_streambuf<ushort>* self)
     {
     }
 
-    internal static unsafe void DestroyAlt(std.em* self)
+    internal static unsafe void DestroyAlt(std.basic_streambuf<ushort>* self)
     {
     }
 
-    internal static unsafe ushort Overflow(std.em* self, ushort value)
-    {
-        return 65535;
-    }
-
-    internal static unsafe ushort PushBackFail(std.em* self, ushort value)
+    internal static unsafe ushort Overflow(std.basic_streambuf<ushort>* self, ushort value)
     {
         return 65535;
     }
 
-    internal static unsafe long CountAvailable(std.em* self)
+    internal static unsafe ushort PushBackFail(std.basic_streambuf<ushort>* self, ushort value)
+    {
+        return 65535;
+    }
+
+    internal static unsafe long CountAvailable(std.basic_streambuf<ushort>* self)
     {
         return 0L;
     }
 
-    internal static unsafe ushort Underflow(std.em* self)
+    internal static unsafe ushort Underflow(std.basic_streambuf<ushort>* self)
     {
         return 65535;
     }
 
-    internal static unsafe std.en* SeekOffset(std.em* self, std.en* position, long offset, int direction, int mode)
+    internal static unsafe std.fpos* SeekOffset(std.basic_streambuf<ushort>* self, std.fpos* position, long offset, int direction, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -1005,7 +1005,7 @@ internal partial class Module1
         return position;
     }
 
-    internal static unsafe std.en* SeekPosition(std.em* self, std.en* position, std.en target, int mode)
+    internal static unsafe std.fpos* SeekPosition(std.basic_streambuf<ushort>* self, std.fpos* position, std.fpos target, int mode)
     {
         *(long*)position = _BADOFF;
         *(long*)((nint)position + 8) = 0L;
@@ -1013,17 +1013,17 @@ internal partial class Module1
         return position;
     }
 
-    internal static unsafe std.em* SetBuffer(std.em* self, ushort* buffer, long count)
+    internal static unsafe std.basic_streambuf<ushort>* SetBuffer(std.basic_streambuf<ushort>* self, ushort* buffer, long count)
     {
         return self;
     }
 
-    internal static unsafe int Sync(std.em* self)
+    internal static unsafe int Sync(std.basic_streambuf<ushort>* self)
     {
         return 0;
     }
 
-    internal static unsafe void Imbue(std.em* self, std.locale* locale)
+    internal static unsafe void Imbue(std.basic_streambuf<ushort>* self, std.locale* locale)
     {
     }
 
@@ -1101,7 +1101,7 @@ internal partial class Module1
         *(int*)self = 0;
     }
 
-    internal static unsafe std.en* InitPosition(std.en* self, long offset)
+    internal static unsafe std.fpos* InitPosition(std.fpos* self, long offset)
     {
         *(long*)self = offset;
         *(long*)((nint)self + 8) = 0L;

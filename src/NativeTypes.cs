@@ -156,20 +156,10 @@ namespace std
     }
 
     /// <summary>
-    /// The ctype facets dr, ds and dt hold a _Ctypevec at offset 8.
+    /// The ctype facet for chars of type T. It holds a _Ctypevec at offset 8.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct dr
-    {
-    }
-
-    [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct ds
-    {
-    }
-
-    [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct dt
+    internal struct ctype<T>
     {
     }
 
@@ -192,7 +182,7 @@ namespace std
     /// A stream position: long at 0, long at 8, int at 16.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct en
+    internal struct fpos
     {
     }
 
@@ -241,10 +231,6 @@ namespace std
     {
     }
 
-    internal struct ej
-    {
-    }
-
     internal struct ek
     {
     }
@@ -253,7 +239,7 @@ namespace std
     {
     }
 
-    internal struct em
+    internal struct basic_streambuf<T>
     {
     }
 }

@@ -177,28 +177,28 @@ namespace Opengl.Tests
         [Fact]
         public void CtypeFacetsMapCaseAndClassifyChars()
         {
-            std.dr* narrow = (std.dr*)Alloc(24);
+            std.ctype<sbyte>* narrow = (std.ctype<sbyte>*)Alloc(24);
             sbyte* bytes = Text("abc1");
             Assert.True(Module1.ToUpperBytes(narrow, bytes, bytes + 4) == bytes + 4);
             Assert.Equal("ABC1", new string(bytes));
             Module1.ToLowerBytes(narrow, bytes, bytes + 2);
             Assert.Equal("abC1", new string(bytes));
 
-            std.ds* ds = (std.ds*)Alloc(24);
-            std.dt* dt = (std.dt*)Alloc(24);
+            std.ctype<char>* wide = (std.ctype<char>*)Alloc(24);
+            std.ctype<ushort>* unsignedWide = (std.ctype<ushort>*)Alloc(24);
             char* chars = stackalloc char[] { 'a', 'B', '7', '\0' };
-            Module1.ToUpperWideChars(ds, chars, chars + 3);
+            Module1.ToUpperWideChars(wide, chars, chars + 3);
             Assert.Equal("AB7", new string(chars));
-            Module1.ToLowerWideChars(dt, (ushort*)chars, (ushort*)chars + 2);
+            Module1.ToLowerWideChars(unsignedWide, (ushort*)chars, (ushort*)chars + 2);
             Assert.Equal("ab7", new string(chars));
-            Module1.ToUpperWideChars(dt, (ushort*)chars, (ushort*)chars + 1);
-            Module1.ToLowerWideChars(ds, chars + 1, chars + 1);
+            Module1.ToUpperWideChars(unsignedWide, (ushort*)chars, (ushort*)chars + 1);
+            Module1.ToLowerWideChars(wide, chars + 1, chars + 1);
             Assert.Equal("Ab7", new string(chars));
-            Assert.True(Module1.IsWideCharType(ds, 0x4, '7'));
-            Assert.False(Module1.IsWideCharType(ds, 0x1, 'a'));
-            Assert.True(Module1.IsWideCharType(dt, 0x2, (ushort)'b'));
+            Assert.True(Module1.IsWideCharType(wide, 0x4, '7'));
+            Assert.False(Module1.IsWideCharType(wide, 0x1, 'a'));
+            Assert.True(Module1.IsWideCharType(unsignedWide, 0x2, (ushort)'b'));
             short* classes = stackalloc short[3];
-            Assert.True(Module1.GetWideCharTypes(ds, chars, chars + 3, classes) == chars + 3);
+            Assert.True(Module1.GetWideCharTypes(wide, chars, chars + 3, classes) == chars + 3);
             Assert.Equal(new[] { false, false, true }, new[] { (classes[0] & 4) != 0, (classes[1] & 4) != 0, (classes[2] & 4) != 0 });
 
             foreach (int mode in new[] { 1, -1, 0 })
@@ -209,7 +209,7 @@ namespace Opengl.Tests
                 *(int*)(facet + 12) = (int)table;
                 *(int*)(facet + 16) = mode;
                 *(int*)(facet + 20) = (int)name;
-                Module1.DestroyCtypeVec((std.dr*)facet);
+                Module1.DestroyCtypeVec((std.ctype<sbyte>*)facet);
                 Assert.True(Released(name, (1 << 16) + 8));
                 Assert.Equal(mode != 0, Released(table, 1 << 16));
             }
@@ -246,20 +246,20 @@ namespace Opengl.Tests
             Assert.Equal(-1, Module1.Overflow((StateMask*)null, 'a'));
             Assert.Equal(-1, Module1.Underflow((StateMask*)null));
             Assert.Equal(-1, Module1.PushBackFail((StateMask*)null, 'a'));
-            Assert.Equal(0xFFFF, Module1.Overflow((std.ej*)null, 'a'));
-            Assert.Equal(0xFFFF, Module1.Underflow((std.em*)null));
-            Assert.Equal(0xFFFF, Module1.PushBackFail((std.em*)null, 'a'));
+            Assert.Equal(0xFFFF, Module1.Overflow((std.basic_streambuf<char>*)null, 'a'));
+            Assert.Equal(0xFFFF, Module1.Underflow((std.basic_streambuf<ushort>*)null));
+            Assert.Equal(0xFFFF, Module1.PushBackFail((std.basic_streambuf<ushort>*)null, 'a'));
             byte* position = stackalloc byte[24];
             for (int i = 0; i < 24; i++)
             {
                 position[i] = 0xAA;
             }
-            Module1.SeekOffset((StateMask*)null, (std.en*)position, 5, 0, 1);
+            Module1.SeekOffset((StateMask*)null, (std.fpos*)position, 5, 0, 1);
             Assert.Equal(-1L, *(long*)position);
             Assert.Equal(0L, *(long*)(position + 8));
             Assert.Equal(0, *(int*)(position + 16));
             *(long*)position = 7;
-            Module1.SeekPosition((std.ej*)null, (std.en*)position, default(std.en), 1);
+            Module1.SeekPosition((std.basic_streambuf<char>*)null, (std.fpos*)position, default(std.fpos), 1);
             Assert.Equal(-1L, *(long*)position);
         }
 
