@@ -4,7 +4,6 @@ namespace Opengl
     using System.ComponentModel;
     using System.Drawing;
     using System.Runtime.ExceptionServices;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     public class SpecifyVertexForm : Form
@@ -113,30 +112,21 @@ namespace Opengl
             this.button1.Click += new EventHandler(this.button1_Click);
             this.numericUpDown1.DecimalPlaces = 0x10;
             this.numericUpDown1.Location = new Point(12, 12);
-            int[] bits = new int[4];
-            bits[0] = 100;
-            bits[3] = -2147483648;
-            this.numericUpDown1.Minimum = new decimal(bits);
+            this.numericUpDown1.Minimum = new decimal(new int[] { 100, 0, 0, -2147483648 });
             this.numericUpDown1.Name = "numericUpDown1";
             this.numericUpDown1.Size = new Size(120, 20);
             this.numericUpDown1.TabIndex = 1;
             this.numericUpDown1.ValueChanged += new EventHandler(this.numericUpDown1_ValueChanged);
             this.numericUpDown2.DecimalPlaces = 0x10;
             this.numericUpDown2.Location = new Point(12, 0x26);
-            int[] numArray2 = new int[4];
-            numArray2[0] = 100;
-            numArray2[3] = -2147483648;
-            this.numericUpDown2.Minimum = new decimal(numArray2);
+            this.numericUpDown2.Minimum = new decimal(new int[] { 100, 0, 0, -2147483648 });
             this.numericUpDown2.Name = "numericUpDown2";
             this.numericUpDown2.Size = new Size(120, 20);
             this.numericUpDown2.TabIndex = 2;
             this.numericUpDown2.ValueChanged += new EventHandler(this.numericUpDown2_ValueChanged);
             this.numericUpDown3.DecimalPlaces = 0x10;
             this.numericUpDown3.Location = new Point(12, 0x40);
-            int[] numArray3 = new int[4];
-            numArray3[0] = 100;
-            numArray3[3] = -2147483648;
-            this.numericUpDown3.Minimum = new decimal(numArray3);
+            this.numericUpDown3.Minimum = new decimal(new int[] { 100, 0, 0, -2147483648 });
             this.numericUpDown3.Name = "numericUpDown3";
             this.numericUpDown3.Size = new Size(120, 20);
             this.numericUpDown3.TabIndex = 3;
@@ -146,20 +136,14 @@ namespace Opengl
             this.numericUpDown4.Name = "numericUpDown4";
             this.numericUpDown4.Size = new Size(120, 20);
             this.numericUpDown4.TabIndex = 4;
-            int[] numArray4 = new int[4];
-            numArray4[0] = 1;
-            this.numericUpDown4.Value = new decimal(numArray4);
+            this.numericUpDown4.Value = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDown4.ValueChanged += new EventHandler(this.numericUpDown4_ValueChanged);
             this.numericUpDown5.Location = new Point(12, 0x74);
-            int[] numArray5 = new int[4];
-            numArray5[0] = 1;
-            this.numericUpDown5.Minimum = new decimal(numArray5);
+            this.numericUpDown5.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDown5.Name = "numericUpDown5";
             this.numericUpDown5.Size = new Size(120, 20);
             this.numericUpDown5.TabIndex = 5;
-            int[] numArray6 = new int[4];
-            numArray6[0] = 1;
-            this.numericUpDown5.Value = new decimal(numArray6);
+            this.numericUpDown5.Value = new decimal(new int[] { 1, 0, 0, 0 });
             this.numericUpDown5.ValueChanged += new EventHandler(this.numericUpDown5_ValueChanged);
             this.checkBox1.AutoSize = true;
             this.checkBox1.Location = new Point(0x8a, 15);
@@ -382,9 +366,9 @@ namespace Opengl
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
