@@ -53,7 +53,7 @@ internal partial class Module1
         {
             sbyte* buffer = (sbyte*)*(int*)self;
             CopyMemoryBytes((sbyte*)self, buffer, newSize);
-            @delete((void*)buffer);
+            @delete(buffer);
         }
         *(int*)((nint)self + 20) = 15;
         *(int*)((nint)self + 16) = (int)newSize;

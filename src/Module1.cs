@@ -118,7 +118,7 @@ internal partial class Module1
     [SpecialName]
     internal static unsafe std.exception_ptr* AssignExceptionPtr(std.exception_ptr* self, std.exception_ptr* other)
     {
-        __ExceptionPtrCopy((void*)self, (void*)other);
+        __ExceptionPtrCopy(self, other);
         return self;
     }
 
@@ -219,7 +219,7 @@ internal partial class Module1
         }
         else
         {
-            result = (sbyte*)memmove((void*)destination, (void*)source, count);
+            result = (sbyte*)memmove(destination, source, count);
         }
         return result;
     }
@@ -1036,9 +1036,9 @@ internal partial class Module1
         Destroy(self);
         if ((flags & 1u) != 0u)
         {
-            @delete((void*)self);
+            @delete(self);
         }
-        return (void*)self;
+        return self;
     }
 
     internal static unsafe NativeHandle* AssignString(NativeHandle* self, sbyte* text)
@@ -1116,7 +1116,7 @@ internal partial class Module1
 
     internal static unsafe void Deallocate(std.eq* allocator, sbyte* pointer, uint count)
     {
-        @delete((void*)pointer);
+        @delete(pointer);
     }
 
     internal static unsafe std.et* ConstructStringValue(std.et* self)
@@ -1171,7 +1171,7 @@ internal partial class Module1
 
     internal static unsafe void Deallocate(std.eo* allocator, sbyte* pointer, uint count)
     {
-        @delete((void*)pointer);
+        @delete(pointer);
     }
 
     /// <summary>
@@ -1247,7 +1247,7 @@ internal partial class Module1
             }
             else
             {
-                *((sbyte**) pointer) = *((sbyte**) value);
+                *pointer = *value;
                 constructed = true;
             }
         }
@@ -1255,7 +1255,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                @delete((void*)original, (void*)pointer);
+                @delete(original, pointer);
             }
         }
     }
@@ -1320,7 +1320,7 @@ internal partial class Module1
             }
             else
             {
-                *((sbyte**) pointer) = *((sbyte**) value);
+                *pointer = *value;
                 constructed = true;
             }
         }
@@ -1328,7 +1328,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                @delete((void*)original, (void*)pointer);
+                @delete(original, pointer);
             }
         }
     }
@@ -1349,7 +1349,7 @@ internal partial class Module1
             }
             else
             {
-                *((sbyte**) pointer) = *((sbyte**) value);
+                *pointer = *value;
                 constructed = true;
             }
         }
@@ -1357,7 +1357,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                @delete((void*)original, (void*)pointer);
+                @delete(original, pointer);
             }
         }
     }
@@ -1487,7 +1487,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe char* wmemmove(char* destination, char* source, uint count)
     {
-        return (char*) memmove((void*)destination, (void*)source, count << 1);
+        return (char*) memmove(destination, source, count << 1);
     }
 
     /// <summary>
@@ -1546,7 +1546,7 @@ internal partial class Module1
         }
         else
         {
-            result = (char*) memmove((void*)destination, (void*)source, count << 1);
+            result = (char*) memmove(destination, source, count << 1);
         }
         return result;
     }
