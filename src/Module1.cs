@@ -495,16 +495,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsWideCharType(std.ctype<char>* self, short mask, [MarshalAs(UnmanagedType.U2)] char ch)
     {
-        int result;
-        if ((short)(_Getwctype(ch, (_Ctypevec*)((nint)self + 8)) & mask) == 0)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return result != 0;
+        return (_Getwctype(ch, (_Ctypevec*)((nint)self + 8)) & mask) != 0;
     }
 
     internal static unsafe char* GetWideCharTypes(std.ctype<char>* self, char* first, char* last, short* destination)
@@ -561,16 +552,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsWideCharType(std.ctype<ushort>* self, short mask, ushort ch)
     {
-        int result;
-        if ((short)(_Getwctype((char)ch, (_Ctypevec*)((nint)self + 8)) & mask) == 0)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return result != 0;
+        return (_Getwctype((char)ch, (_Ctypevec*)((nint)self + 8)) & mask) != 0;
     }
 
     internal static unsafe ushort* GetWideCharTypes(std.ctype<ushort>* self, ushort* first, ushort* last, short* destination)
@@ -660,16 +642,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ConditionEquals(std.error_condition* self, std.error_condition* other)
     {
-        int result;
-        if (*(int*)((nint)self + 4) == *(int*)((nint)other + 4) && *(int*)self == *(int*)other)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return result != 0;
+        return *(int*)((nint)self + 4) == *(int*)((nint)other + 4) && *(int*)self == *(int*)other;
     }
 
     /// <summary>
@@ -689,16 +662,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool CodeMatchesCondition(std.error_category* self, std.error_code* code, int errorValue)
     {
-        int result;
-        if ((nint)self == *(int*)((nint)code + 4) && *(int*)code == errorValue)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return result != 0;
+        return (nint)self == *(int*)((nint)code + 4) && *(int*)code == errorValue;
     }
 
     internal static unsafe void DestroySystemError(std.system_error* self)
